@@ -282,6 +282,7 @@ namespace TilesHop
             {
                 var simplePlatform = AddSimplePlatform(beat, z);
                 simplePlatform.position = GetPos(steps / 2, z);
+                simplePlatform.GetComponent<DataSpawnanble>().EndPosition = simplePlatform.position;
                 return;
             }
 
