@@ -1,6 +1,6 @@
 // Stand-in for the OSA list plug-in (Com.TheFallenGames.OSA, frame8): an adapter shows one views
 // holder per item of its data helper, made from the item prefab under Content; every change of
-// the data makes them again. No scrolling or recycling.
+// the data makes them again, each named Item<index>. No scrolling or recycling.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -49,6 +49,7 @@ namespace Com.TheFallenGames.OSA.Core
         public void Init(RectTransform itemPrefab, RectTransform parent, int itemIndex)
         {
             root = (RectTransform)Object.Instantiate(itemPrefab, parent);
+            root.gameObject.name = "Item" + itemIndex;
             root.gameObject.SetActive(true);
             ItemIndex = itemIndex;
             CollectViews();
