@@ -259,10 +259,11 @@ namespace Host
         {
             AddStarter();
 
-            var camera = Make<Camera>("Main Camera");
+            // The rig follows the hero; the camera in it rises over the long hops.
+            var follow = Make<FollowScript>("CameraRig");
+            follow.transform.position = new Vector3(0, 6, -6);
+            var camera = Make<Camera>("Main Camera", follow.transform);
             camera.tag = "MainCamera";
-            camera.transform.position = new Vector3(0, 6, -6);
-            var follow = camera.gameObject.AddComponent<FollowScript>();
 
             var hero = Make("Hero");
             hero.tag = "Hero";

@@ -51,12 +51,12 @@ namespace Tests
 
         /// <summary>
         /// Plays, each frame keeping the finger, offset units to the side, (down at the screen's centre while the hero was
-        /// at x 0) over the nearest tile or orb ahead (until half a unit past it); a moving tile's place is where it ends up; a fake tile is aimed at on request.
+        /// at x 0) over the nearest tile or orb ahead (until half a unit past it); a moving tile's place is where it ends up; a fake tile is aimed at on request. It stops early once until() holds.
         /// </summary>
-        public void Steer(float seconds, float offset = 0, Spawnanble kind = Spawnanble.PLATFORM, bool orbs = false)
+        public void Steer(float seconds, float offset = 0, Spawnanble kind = Spawnanble.PLATFORM, bool orbs = false, Func<bool> until = null)
         {
             Transform hero = GameObject.FindWithTag("Hero").transform;
-            for (int i = (int)(seconds * 60); i > 0; i--)
+            for (int i = (int)(seconds * 60); i > 0 && (until == null || !until()); i--)
             {
                 var target = Engine.Objects
                     .Where(o => o.activeInHierarchy && o.GetComponent<DataSpawnanble>() is DataSpawnanble d
