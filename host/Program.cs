@@ -39,7 +39,8 @@ namespace Host
         public static void Start(string dataDir, string musicDir, bool paid)
         {
             Engine.Reset();
-            Application.persistentDataPath = Path.GetFullPath(dataDir);
+            // The engine's data folder always exists.
+            Application.persistentDataPath = Directory.CreateDirectory(dataDir).FullName;
             new Scenes(Path.GetFullPath(musicDir).TrimEnd('/'), paid);
             UnityEngine.SceneManagement.SceneManager.LoadScene("StartScene");
             // The first frame loads the scene, the second starts its scripts.
