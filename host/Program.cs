@@ -33,7 +33,16 @@ namespace Host
             Start(data, music, paid);
             string line;
             while ((line = Console.ReadLine()) != null)
-                Command(line);
+            {
+                try
+                {
+                    Command(line);
+                }
+                catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+                {
+                    Console.WriteLine("bad command: " + line);
+                }
+            }
         }
 
         public static void Start(string dataDir, string musicDir, bool paid)

@@ -60,7 +60,16 @@ namespace Tests
             };
             foreach (string arg in (root ? "--reuid=65534 --regid=65534 --clear-groups dotnet " : "").Split(' ', StringSplitOptions.RemoveEmptyEntries))
                 start.ArgumentList.Add(arg);
-            foreach (string arg in new[] { typeof(Host.Program).Assembly.Location, "--data", data, "--music", music })
+            // A copy of the program that user nobody can read, wherever the build is.
+            string program = Directory.CreateTempSubdirectory().FullName;
+            File.SetUnixFileMode(program, (UnixFileMode)0x1ED);
+            foreach (string file in Directory.GetFiles(AppContext.BaseDirectory, "*", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(program, Path.GetRelativePath(AppContext.BaseDirectory, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            foreach (string arg in new[] { program + "/Host.dll", "--data", data, "--music", music })
                 start.ArgumentList.Add(arg);
 
             using Process host = Process.Start(start);

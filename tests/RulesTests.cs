@@ -27,6 +27,15 @@ namespace Tests
         }
 
         [Fact]
+        public void PercentsAreWholeAndClampedAndFileNamesLoseFolderAndExtension()
+        {
+            Assert.Equal(new[] { 70, 33, 100, 0 }, new[] { Tools.Percent(7, 10), Tools.Percent(1, 3), Tools.Percent(50, 40), Tools.Percent(5, 0) });
+            Assert.Equal(1f, Tools.Percent01(50, 40));
+            Assert.Equal(0.25f, Tools.Percent01(1, 4));
+            Assert.Equal("My Song", Tools.GetFileName("/music/rock/My Song.mp3"));
+        }
+
+        [Fact]
         public void DataSaveFindsAddsAndSumsTrackSaves()
         {
             var save = new DataSave();

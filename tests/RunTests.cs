@@ -80,7 +80,7 @@ namespace Tests
             int beat = sound.BeatCounter;
             Assert.True(Active("SecondChanceScreen"));
             Assert.False(Active("OnClickCancel"));
-            Assert.True(GameRun.Object("TimerImage").GetComponent<UnityEngine.UI.Image>().fillAmount < 360);
+            Assert.True(GameRun.Object("TimerImage").GetComponent<UnityEngine.UI.Image>().fillAmount < 1);
             run.Do("wait 15");
             Assert.True(Active("OnClickCancel"));
 

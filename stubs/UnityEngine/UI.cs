@@ -70,7 +70,16 @@ namespace UnityEngine
         public class Image : Graphic
         {
             public Sprite sprite;
-            public float fillAmount = 1;
+            [SerializeField] private float m_FillAmount = 1;
+
+            /// <summary>
+            /// Kept between 0 and 1.
+            /// </summary>
+            public float fillAmount
+            {
+                get => m_FillAmount;
+                set => m_FillAmount = Mathf.Clamp01(value);
+            }
         }
 
         public class Text : Graphic
