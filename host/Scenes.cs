@@ -108,16 +108,16 @@ namespace Host
             var free = ScriptableObject.CreateInstance<ContentPack>();
             free.TrackPack = new ReorderableTracks
             {
-                Track("First Steps", 120, Price.Type.SCORE, 0),
-                Track("The Hoppers - Most Played", 100, Price.Type.ADS, 0, mostPlayed: true),
-                Track("Orb Groove", 128, Price.Type.ORBS, 100),
-                Track("Video Beat", 110, Price.Type.ADS, 1),
+                Track("First Steps", 120, Price.Type.SCORE, 0, Complexity.EASY),
+                Track("The Hoppers - Most Played", 100, Price.Type.ADS, 0, true, Complexity.EASY),
+                Track("Orb Groove", 128, Price.Type.ORBS, 100, Complexity.EASY, Complexity.MEDIUM),
+                Track("Video Beat", 110, Price.Type.ADS, 1, Complexity.MEDIUM),
                 Track("Score Climb", 124, Price.Type.SCORE, 1, Complexity.MEDIUM, Complexity.HARD),
             };
             var paidPack = ScriptableObject.CreateInstance<ContentPack>();
             paidPack.TrackPack = new ReorderableTracks
             {
-                Track("First Steps", 120, Price.Type.SCORE, 0),
+                Track("First Steps", 120, Price.Type.SCORE, 0, Complexity.EASY),
                 Track("Score Climb", 124, Price.Type.SCORE, 0, Complexity.MEDIUM, Complexity.HARD),
             };
 
