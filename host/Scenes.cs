@@ -108,17 +108,17 @@ namespace Host
             var free = ScriptableObject.CreateInstance<ContentPack>();
             free.TrackPack = new ReorderableTracks
             {
-                Track("First Steps", 120, Price.Type.SCORE, 0, Complexity.EASY),
+                Track("First Steps", 120, Price.Type.SCORE, 0, false, Complexity.EASY),
                 Track("The Hoppers - Most Played", 100, Price.Type.ADS, 0, true, Complexity.EASY),
-                Track("Orb Groove", 128, Price.Type.ORBS, 100, Complexity.EASY, Complexity.MEDIUM),
-                Track("Video Beat", 110, Price.Type.ADS, 1, Complexity.MEDIUM),
-                Track("Score Climb", 124, Price.Type.SCORE, 1, Complexity.MEDIUM, Complexity.HARD),
+                Track("Orb Groove", 128, Price.Type.ORBS, 100, false, Complexity.EASY, Complexity.MEDIUM),
+                Track("Video Beat", 110, Price.Type.ADS, 1, false, Complexity.MEDIUM),
+                Track("Score Climb", 124, Price.Type.SCORE, 1, false, Complexity.MEDIUM, Complexity.HARD),
             };
             var paidPack = ScriptableObject.CreateInstance<ContentPack>();
             paidPack.TrackPack = new ReorderableTracks
             {
-                Track("First Steps", 120, Price.Type.SCORE, 0, Complexity.EASY),
-                Track("Score Climb", 124, Price.Type.SCORE, 0, Complexity.MEDIUM, Complexity.HARD),
+                Track("First Steps", 120, Price.Type.SCORE, 0, false, Complexity.EASY),
+                Track("Score Climb", 124, Price.Type.SCORE, 0, false, Complexity.MEDIUM, Complexity.HARD),
             };
 
             var heroSkin = Make("HeroSkin");
@@ -152,11 +152,6 @@ namespace Host
         /// 40 beats of silence, a long hop at beat 8, a hop over an orb at 14 and a fly section
         /// from beat 20.
         /// </summary>
-        private static TrackData Track(string name, int bpm, Price.Type priceType, int price, params Complexity[] complexity)
-        {
-            return Track(name, bpm, priceType, price, false, complexity);
-        }
-
         private static TrackData Track(string name, int bpm, Price.Type priceType, int price, bool mostPlayed, params Complexity[] complexity)
         {
             const int frequency = 8000;

@@ -52,7 +52,7 @@ namespace DG.Tweening
             }
         }
 
-        public void Kill(bool complete = false) => killed = true;
+        public void Kill() => killed = true;
     }
 
     public class Tweener : Tween

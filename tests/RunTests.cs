@@ -29,7 +29,7 @@ namespace Tests
             run.Steer(5, orbs: true, until: () => sound.BeatCounter == 10);
             Assert.Equal(27, hero.position.z, 0);
             Assert.DoesNotContain(Engine.Objects, o => o.name == "Tile" && o.activeInHierarchy && o.transform.position.z > 23 && o.transform.position.z < 28);
-            Assert.True(Active("ActiveStar0") == false);
+            Assert.False(Active("ActiveStar0"));
 
             // The orb of the hop over beat 15.
             run.Steer(5, orbs: true, until: () => session.CollectedOrbsCount > 0);

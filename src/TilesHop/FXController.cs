@@ -12,16 +12,9 @@ namespace TilesHop
         public GameObject FlyFX;
         public GameObject PerfectFX;
 
-        private int perfectFactor;
-
         public int PerfectFactor
         {
-            get { return perfectFactor; }
-            set
-            {
-                perfectFactor = value;
-                PerfectFX.SetActive(value > 1);
-            }
+            set { PerfectFX.SetActive(value > 1); }
         }
 
         public void SetMove()

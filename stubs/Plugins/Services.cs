@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace Firebase
 {
-    public enum DependencyStatus { Available, UnavailableOther }
+    public enum DependencyStatus { Available }
 
     public static class FirebaseApp
     {
@@ -52,7 +52,7 @@ namespace VoxelBusters.Utility
 
 namespace VoxelBusters.NativePlugins
 {
-    public enum eShareResult { CLOSED, COMPLETED }
+    public enum eShareResult { CLOSED }
 
     public class ShareSheet
     {

@@ -42,6 +42,6 @@ namespace Assets.SimpleLocalization
         public static void AutoLanguage() => Language = "English";
 
         public static string Localize(string key, params object[] args) =>
-            string.Format(dictionary[Language][key].Replace("\\n", "\n"), args);
+            string.Format(dictionary[Language][key], args);
     }
 }

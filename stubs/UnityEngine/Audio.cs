@@ -159,34 +159,24 @@ namespace UnityEngine
 
         public WWW(string url) => path = url.StartsWith("file://") ? url.Substring(7) : url;
 
-        public bool isDone => true;
-
         public AudioClip GetAudioClip()
         {
-            float[] data;
-            int channels, frequency;
             switch (Path.GetExtension(path).ToLowerInvariant())
             {
                 case ".ogg":
                     using (var reader = new NVorbis.VorbisReader(path))
-                    {
-                        channels = reader.Channels;
-                        frequency = reader.SampleRate;
-                        data = ReadAll(reader.ReadSamples);
-                    }
-                    break;
+                        return MakeClip(ReadAll(reader.ReadSamples), reader.Channels, reader.SampleRate);
                 case ".mp3":
                     using (var reader = new NLayer.MpegFile(path))
-                    {
-                        channels = reader.Channels;
-                        frequency = reader.SampleRate;
-                        data = ReadAll(reader.ReadSamples);
-                    }
-                    break;
+                        return MakeClip(ReadAll(reader.ReadSamples), reader.Channels, reader.SampleRate);
                 default:
-                    data = ReadWav(File.ReadAllBytes(path), out channels, out frequency);
-                    break;
+                    float[] data = ReadWav(File.ReadAllBytes(path), out int channels, out int frequency);
+                    return MakeClip(data, channels, frequency);
             }
+        }
+
+        private AudioClip MakeClip(float[] data, int channels, int frequency)
+        {
             AudioClip clip = AudioClip.Create(Path.GetFileNameWithoutExtension(path), data.Length / channels, channels, frequency, false);
             clip.SetData(data, 0);
             return clip;

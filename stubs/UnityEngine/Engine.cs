@@ -259,15 +259,11 @@ namespace UnityEngine
         {
             var copy = new GameObject(source.name) { tag = source.tag };
             map[source] = copy;
-            map[source.transform] = copy.transform;
-            copy.components.Clear();
             foreach (Component c in source.components)
             {
                 Component cc = c is Transform ? copy.transform : (Component)Activator.CreateInstance(c.GetType(), true);
-                if (!(c is Transform))
+                if (cc != copy.transform)
                     copy.Attach(cc);
-                else
-                    copy.components.Add(cc);
                 map[c] = cc;
             }
             foreach (Transform child in source.transform.children)
@@ -310,8 +306,7 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var state = new CoroutineState { owner = owner, coroutine = new Coroutine() };
-            state.stack.Push(routine);
+            var state = new CoroutineState { owner = owner, routine = routine };
             try
             {
                 if (Advance(state))
@@ -321,7 +316,7 @@ namespace UnityEngine
             {
                 LogException(e);
             }
-            return state.coroutine;
+            return new Coroutine();
         }
 
         private static void StepCoroutines()
@@ -356,8 +351,6 @@ namespace UnityEngine
                     return Time.time >= w.until;
                 case WaitUntil w:
                     return w.predicate();
-                case Coroutine c:
-                    return c.done;
                 default:
                     return true;
             }
@@ -368,41 +361,24 @@ namespace UnityEngine
         /// </summary>
         private static bool Advance(CoroutineState state)
         {
-            while (state.stack.Count > 0)
-            {
-                IEnumerator top = state.stack.Peek();
-                if (!top.MoveNext())
-                {
-                    state.stack.Pop();
-                    continue;
-                }
-                object current = top.Current;
-                if (current is IEnumerator nested)
-                {
-                    state.stack.Push(nested);
-                    continue;
-                }
-                if (current is WaitForSeconds w)
-                    w.until = Time.time + w.seconds;
-                state.waiting = current;
-                return true;
-            }
-            state.coroutine.done = true;
-            return false;
+            if (!state.routine.MoveNext())
+                return false;
+            state.waiting = state.routine.Current;
+            if (state.waiting is WaitForSeconds w)
+                w.until = Time.time + w.seconds;
+            return true;
         }
 
         private class CoroutineState
         {
             public MonoBehaviour owner;
-            public Coroutine coroutine;
+            public IEnumerator routine;
             public object waiting;
-            public readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         }
     }
 
     public class Coroutine
     {
-        internal bool done;
     }
 
     public class WaitForSeconds

@@ -15,10 +15,6 @@ namespace UnityEngine
         }
 
         public static Vector2 zero => new Vector2(0, 0);
-
-        public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-
-        public override string ToString() => $"({x:F2}, {y:F2})";
     }
 
     public struct Vector3
@@ -141,8 +137,6 @@ namespace UnityEngine
         /// An int from min to max, max left out.
         /// </summary>
         public static int Range(int min, int max) => max <= min ? min : random.Next(min, max);
-
-        public static float Range(float min, float max) => min + (max - min) * value;
     }
 
     public struct Keyframe

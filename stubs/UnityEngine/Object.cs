@@ -32,8 +32,6 @@ namespace UnityEngine
 
         public override int GetHashCode() => id;
 
-        public override string ToString() => name;
-
         public static void Destroy(Object obj) => Engine.Destroy(obj);
 
         public static void DontDestroyOnLoad(Object obj)
@@ -55,7 +53,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
     }
 
     public sealed class GameObject : Object
@@ -68,14 +65,12 @@ namespace UnityEngine
         public Transform transform { get; private set; }
         public string tag = "Untagged";
 
-        public GameObject(string name = "New Game Object", params Type[] types)
+        public GameObject(string name = "New Game Object")
         {
             this.name = name;
             transform = new RectTransform();
             Attach(transform);
             Engine.Register(this);
-            foreach (Type type in types)
-                AddComponent(type);
         }
 
         public GameObject gameObject => this;
@@ -157,7 +152,6 @@ namespace UnityEngine
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public bool CompareTag(string value) => gameObject.CompareTag(value);
     }

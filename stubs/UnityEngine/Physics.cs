@@ -16,8 +16,6 @@ namespace UnityEngine
         public Vector3 center;
         public Vector3 size = Vector3.one;
 
-        internal bool Live => enabledState;
-
         internal Vector3 Min => transform.position + Vector3.Scale(center - size / 2, transform.lossyScale);
         internal Vector3 Max => transform.position + Vector3.Scale(center + size / 2, transform.lossyScale);
     }
@@ -25,7 +23,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public float distance;
         public Transform transform => collider.transform;
     }
 
@@ -38,7 +35,7 @@ namespace UnityEngine
             var list = new List<BoxCollider>();
             foreach (GameObject go in Engine.Objects)
                 foreach (Component c in go.components)
-                    if (c is BoxCollider box && box.Live)
+                    if (c is BoxCollider box && box.enabledState)
                         list.Add(box);
             return list;
         }
@@ -69,7 +66,7 @@ namespace UnityEngine
                     hit = near <= far;
                 }
                 if (hit)
-                    hits.Add(new RaycastHit { collider = box, distance = near });
+                    hits.Add(new RaycastHit { collider = box });
             }
             return hits.ToArray();
         }

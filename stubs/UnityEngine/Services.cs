@@ -55,8 +55,6 @@ namespace UnityEngine
         public static bool HasKey(string key) => Read().ContainsKey(key);
 
         public static void SetInt(string key, int value) => Write(key, value);
-
-        public static int GetInt(string key, int defaultValue = 0) => Read()[key]?.GetValue<int>() ?? defaultValue;
     }
 
     /// <summary>
@@ -111,17 +109,12 @@ namespace UnityEngine
                 return Enum.ToObject(type, node.GetValue<int>());
             if (type.IsPrimitive)
                 return node.Deserialize(type);
-            if (type.IsArray || typeof(IList).IsAssignableFrom(type))
+            if (typeof(IList).IsAssignableFrom(type))
             {
-                Type itemType = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
-                var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(itemType));
+                var list = (IList)Activator.CreateInstance(type);
                 foreach (JsonNode item in node.AsArray())
-                    list.Add(FromNode(item, itemType));
-                if (!type.IsArray)
-                    return list;
-                Array array = Array.CreateInstance(itemType, list.Count);
-                list.CopyTo(array, 0);
-                return array;
+                    list.Add(FromNode(item, type.GetGenericArguments()[0]));
+                return list;
             }
             object obj = Activator.CreateInstance(type, true);
             JsonObject fields = node.AsObject();
@@ -141,7 +134,7 @@ namespace UnityEngine
         }
     }
 
-    public enum KeyCode { None, Space, Escape }
+    public enum KeyCode { Space }
 
     public struct Touch
     {
@@ -189,7 +182,6 @@ namespace UnityEngine
     public static class Screen
     {
         public static int width => 1080;
-        public static int height => 1920;
         public static int sleepTimeout { get; set; }
     }
 
