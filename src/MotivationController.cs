@@ -49,11 +49,11 @@ public class MotivationController : MonoBehaviour, IReceive<SignalPerfectLine>, 
         }
 
         ++perfectCounter;
-        // Period must not be zero, or the modulo throws. With Period 5, the 5th hit shows index 1
-        // and the 10th shows index 2.
+        // Period must not be zero, or the modulo throws. With Period 5, the 5th hit shows index 0
+        // and the 10th shows index 1.
         if (perfectCounter % Period == 0)
         {
-            int index = perfectCounter / Period;
+            int index = perfectCounter / Period - 1;
 
             // The counter keeps rising after the list runs out, so no text appears until the next
             // miss resets it.

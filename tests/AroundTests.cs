@@ -79,6 +79,14 @@ namespace Tests
             Assert.True(hero.position.z > 10);
             Assert.InRange(rig.position.z, hero.position.z - 6.11f, hero.position.z - 6);
             Assert.Equal(new Vector2(0, 6), (Vector2)rig.position);
+
+            // A follower started while the hero is off the centre keeps its own x and y too.
+            Assert.NotEqual(0, hero.position.x);
+            var follower = new GameObject("Follower").AddComponent<FollowScript>();
+            follower.transform.position = new Vector3(1, 6, hero.position.z - 6);
+            follower.FollowObject = hero;
+            run.Steer(0.5f, offset: 0.3f);
+            Assert.Equal(new Vector2(1, 6), (Vector2)follower.transform.position);
         }
 
         [Fact]

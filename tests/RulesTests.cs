@@ -39,6 +39,7 @@ namespace Tests
         public void DataSaveFindsAddsAndSumsTrackSaves()
         {
             var save = new DataSave();
+            Assert.Equal(0, save.TotalScore);
             ContentTrackSave created = save.GetContentTrackSave(3);
             Assert.Same(created, save.GetContentTrackSave(3));
             Assert.Single(save.ContentTracks);

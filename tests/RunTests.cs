@@ -107,7 +107,7 @@ namespace Tests
             var sound = GameRun.Find<SoundEngine>();
             var text = GameRun.Object("MotivationStringsText").GetComponent<TextMeshProUGUI>();
             run.Steer(4, until: () => sound.BeatCounter == 6);
-            Assert.Equal("Good!", text.text);
+            Assert.Equal("Nice!", text.text);
             // A landing off the perfect zone starts the count again.
             run.Steer(1, offset: 0.45f, until: () => sound.BeatCounter == 7);
             Assert.True(text.transform.localScale.x > 1.2f);
@@ -115,6 +115,9 @@ namespace Tests
             Assert.Equal(string.Empty, text.text);
 
             run.Steer(4, until: () => sound.BeatCounter == 14);
+            Assert.Equal("Nice!", text.text);
+            // Ten in a row show the second text.
+            run.Steer(4, until: () => sound.BeatCounter == 20);
             Assert.Equal("Good!", text.text);
         }
     }

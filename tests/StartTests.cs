@@ -36,6 +36,8 @@ namespace Tests
                 paid.Do("wait 0.1");
                 Assert.Equal("MenuScene", Engine.ActiveScene);
                 Assert.Equal(2, Engine.Objects.Count(o => o.GetComponent<MenuItemScript>() != null));
+                // The paid edition never asks the ad network for consent.
+                Assert.Null(GameRun.Find<GoogleAds>());
             }
         }
 

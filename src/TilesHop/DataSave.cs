@@ -75,10 +75,12 @@ namespace TilesHop
         /// </summary>
 		public long TotalScore
 		{
-			// Adds up content tracks only and leaves user tracks out; ContentTracks must not be
-			// null here.
+			// Adds up content tracks only and leaves user tracks out.
 			get
 			{
+				if (ContentTracks == null)
+					ContentTracks = new List<ContentTrackSave>();
+
 				long result = 0;
 				foreach (TrackSave item in ContentTracks)
 				{

@@ -87,9 +87,9 @@ namespace TilesHop
 				// Bin height above the lowest is scaled by the room up to CurHeight, times 5.
 				float axies = MinHeight + (samplesData[i] - lowest) * (CurHeight - MinHeight) * 5;
 				Vector3 localScale = visualizerObjects[i].localScale;
-				// Mathf.Lerp clamps t to 1, so with sensitivity 10 the t value of 5 snaps straight
-				// to the target.
-				float y = Mathf.Lerp(localScale.y, axies, UpdateSentivity * 0.5f);
+				// Moves a frame-time share of the way, e.g. a sixth at sensitivity 10 and 60 frames
+				// a second.
+				float y = Mathf.Lerp(localScale.y, axies, UpdateSentivity * Time.deltaTime);
 				localScale.y = Mathf.Clamp(y, MinHeight, CurHeight);
 				visualizerObjects[i].localScale = localScale;
 			}

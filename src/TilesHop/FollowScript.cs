@@ -13,7 +13,7 @@ namespace TilesHop
 		private void Start()
 		{
 			// Offset is taken once at start; later changes to it are not picked up.
-			dif = transform.position - FollowObject.position;
+			dif = transform.position - Vector3.Project(FollowObject.position, FollowDirection);
 		}
 
 		void Update()

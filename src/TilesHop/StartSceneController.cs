@@ -34,6 +34,7 @@ namespace TilesHop
             if (!gameSettings.isFreeVersion)
             {
                 NextScene();
+                return;
             }
             Common.MonoSingleton<GoogleAds>.Instance.CheckGDPR(isShowGDPRDialog =>
             {

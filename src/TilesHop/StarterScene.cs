@@ -32,10 +32,10 @@ namespace TilesHop
                 }
             }
 
-            // When IsForceEnglish is set, AutoLanguage runs after the choice made above.
+            // When IsForceEnglish is set, English replaces the choice made above.
             if (Common.InstanceBox.Get<GameSettings>().IsForceEnglish)
             {
-                LocalizationManager.AutoLanguage();
+                LocalizationManager.Language = "English";
             }
         }
 

@@ -51,6 +51,7 @@ namespace TilesHop
 
         public void StartThinking()
         {
+            ButtonCancel.SetActive(false);
             float progress = Tools.Percent(session.CompleteBeatCount, session.BeatCount) / 100f;
             if (progress >= 1f)
                 ButtonCancel.SetActive(true);
@@ -59,7 +60,6 @@ namespace TilesHop
                 fillAmountTween.Kill();
 
             TimerImage.fillAmount = 360f;
-            ButtonCancel.SetActive(false);
             isCancel = false;
 
             // The timer empties over ThinkingTime. The cancel button shows after half of it, e.g.

@@ -36,11 +36,6 @@ namespace Assets.SimpleLocalization
             return cells.ToArray();
         }
 
-        /// <summary>
-        /// Falls back to the default language, English.
-        /// </summary>
-        public static void AutoLanguage() => Language = "English";
-
         public static string Localize(string key, params object[] args) =>
             string.Format(dictionary[Language][key], args);
     }

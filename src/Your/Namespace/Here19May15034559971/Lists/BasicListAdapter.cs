@@ -143,7 +143,7 @@ namespace Your.Namespace.Here19May15034559971.Lists
             // in the order the system returns them.
             for (int i = 0; i < files.Count; i++)
 			{
-				if (Path.GetFileNameWithoutExtension(files[i])[0] == '.')
+				if (Path.GetFileName(files[i])[0] == '.')
 					continue;
 
 				newItems.Add(new MyListItemModel {
@@ -246,7 +246,7 @@ namespace Your.Namespace.Here19May15034559971.Lists
 			else if (model.Type == ItemType.FILE)
 			{
 				Debug.Log("Going file " + model.Path);
-				CurrentPath = model.Path;
+				_currentPath = model.Path;
 
 				SendResponseAndClose(model.Path);
 			}
