@@ -93,7 +93,7 @@ namespace Tests
             Assert.Equal(1, sound.BeatCounter);
             // Half a beat in, the hero is half a tile on and at the top of its hop.
             Assert.InRange(hero.position.z, 1.3f, 1.6f);
-            Assert.True(hero.GetChild(hero.childCount - 1).localPosition.y > 0.9f);
+            Assert.True(hero.Find("HeroSkin").localPosition.y > 0.9f);
             run.Do("touch 630 1000", "wait 0.02");
             Assert.Equal(90 * 3.1f / 540, hero.position.x, 3);
 

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's audio (AudioClip, AudioSource, AudioLowPassFilter) and WWW:
 // no sound is played; a playing source's time advances with the frames, its spectrum comes from
-// the clip's samples, and WWW decodes .ogg (NVorbis), .mp3 (NLayer) and .wav files.
+// the clip's samples, and WWW decodes .ogg (NVorbis) and .mp3 (NLayer) files.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -151,7 +151,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Reads a local file ("file://" URL) at once; GetAudioClip decodes it by its extension.
+    /// Reads a local file ("file://" URL) at once; GetAudioClip decodes an .ogg file, else an .mp3 one.
     /// </summary>
     public class WWW : IDisposable
     {
@@ -166,12 +166,9 @@ namespace UnityEngine
                 case ".ogg":
                     using (var reader = new NVorbis.VorbisReader(path))
                         return MakeClip(ReadAll(reader.ReadSamples), reader.Channels, reader.SampleRate);
-                case ".mp3":
+                default:
                     using (var reader = new NLayer.MpegFile(path))
                         return MakeClip(ReadAll(reader.ReadSamples), reader.Channels, reader.SampleRate);
-                default:
-                    float[] data = ReadWav(File.ReadAllBytes(path), out int channels, out int frequency);
-                    return MakeClip(data, channels, frequency);
             }
         }
 
@@ -190,23 +187,6 @@ namespace UnityEngine
             while ((count = read(buffer, 0, buffer.Length)) > 0)
                 all.AddRange(new ArraySegment<float>(buffer, 0, count));
             return all.ToArray();
-        }
-
-        /// <summary>
-        /// 16-bit PCM RIFF files.
-        /// </summary>
-        private static float[] ReadWav(byte[] bytes, out int channels, out int frequency)
-        {
-            channels = BitConverter.ToInt16(bytes, 22);
-            frequency = BitConverter.ToInt32(bytes, 24);
-            int pos = 12;
-            while (System.Text.Encoding.ASCII.GetString(bytes, pos, 4) != "data")
-                pos += 8 + BitConverter.ToInt32(bytes, pos + 4);
-            int size = Math.Min(BitConverter.ToInt32(bytes, pos + 4), bytes.Length - pos - 8);
-            var data = new float[size / 2];
-            for (int i = 0; i < data.Length; i++)
-                data[i] = BitConverter.ToInt16(bytes, pos + 8 + i * 2) / 32768f;
-            return data;
         }
 
         public void Dispose()

@@ -232,10 +232,6 @@ namespace UnityEngine
 
         public Transform root => parentTransform == null ? this : parentTransform.root;
 
-        public int childCount => children.Count;
-
-        public Transform GetChild(int index) => children[index];
-
         public void Translate(float x, float y, float z) => position += new Vector3(x, y, z);
 
         /// <summary>
