@@ -400,7 +400,7 @@ namespace TilesHop
                     if (LifeCount > 0 && GoogleAds.Instance.IsLoadedRewardedVideo())
                     {
                         LifeCount--;
-                        ProcessingSignals.Default.Send(new SignalSecondChance(1));
+                        ProcessingSignals.Default.Send(new SignalSecondChance(SignalSecondChance.CODE_ASK));
                     }
                     else
                     {
@@ -551,7 +551,7 @@ namespace TilesHop
 
         public void HandleSignal(SignalSecondChance signal)
         {
-            if (signal.Code == 2) // BEFORE CONTINUE
+            if (signal.Code == SignalSecondChance.CODE_CONTINUE) // BEFORE CONTINUE
             {
                 soundEngine.Reset();
                 
@@ -562,7 +562,7 @@ namespace TilesHop
                 // seeded tiles.
                 reverseBit = -1;
             }
-            else if (signal.Code == 3) // AFTER REFUSAL
+            else if (signal.Code == SignalSecondChance.CODE_CANCEL) // AFTER REFUSAL
             {
                 DeathContinue();
             }

@@ -120,7 +120,7 @@ namespace TilesHop
 
         public void HandleSignal(SignalSecondChance signal)
         {
-            if (signal.Code == 2) // BEFORE CONTINUE
+            if (signal.Code == SignalSecondChance.CODE_CONTINUE) // BEFORE CONTINUE
             {
                 // Re-arms the start so the next touch after a second chance restarts the music.
                 isFirstTap = false;

@@ -128,7 +128,7 @@ public class UIController : ReceiverMonoBehavior, IReceive<SignalGame>, IReceive
 	public void HandleSignal(SignalSecondChance signal)
 	{
 		// Code 1 opens the second-chance prompt and hides the gameplay HUD behind the fade.
-		if (signal.Code == 1)
+		if (signal.Code == SignalSecondChance.CODE_ASK)
 		{
 			OrbsPanel.SetActive(false);
             ProgressPanel.SetActive(false);
@@ -138,7 +138,7 @@ public class UIController : ReceiverMonoBehavior, IReceive<SignalGame>, IReceive
 			Fade(true);
 			SecondChanceScreen.StartThinking();
 		}
-		else if(signal.Code == 2 || signal.Code == 3)
+		else if(signal.Code == SignalSecondChance.CODE_CONTINUE || signal.Code == SignalSecondChance.CODE_CANCEL)
 		{
             ScorePanel.gameObject.SetActive(true);
             SecondChanceScreen.gameObject.SetActive(false);
@@ -146,7 +146,7 @@ public class UIController : ReceiverMonoBehavior, IReceive<SignalGame>, IReceive
 
         // Only code 2 restores the orb and progress panels and removes the fade; after code 3 they
         // stay hidden and the screen stays dimmed.
-        if(signal.Code == 2)
+        if(signal.Code == SignalSecondChance.CODE_CONTINUE)
 		{
             OrbsPanel.SetActive(true);
             ProgressPanel.SetActive(true);

@@ -35,7 +35,7 @@ namespace TilesHop
             {
                 // Signal codes 2 and 3 are the values the SignalSecondChance receiver tells apart
                 // for continue and cancel.
-                ProcessingSignals.Default.Send(new SignalSecondChance(2));
+                ProcessingSignals.Default.Send(new SignalSecondChance(SignalSecondChance.CODE_CONTINUE));
             });
         }
 
@@ -46,7 +46,7 @@ namespace TilesHop
                 return;
 
             isCancel = true;
-            ProcessingSignals.Default.Send(new SignalSecondChance(3));
+            ProcessingSignals.Default.Send(new SignalSecondChance(SignalSecondChance.CODE_CANCEL));
         }
 
         public void StartThinking()
