@@ -365,7 +365,7 @@ namespace TilesHop
         {
             // Even beats go to the left edge lane and odd beats to the right edge lane, so the
             // player crosses over each beat.
-            float x = GetX(beat % 2 == 0 ? 0 : 4);
+            float x = GetX(beat % 2 == 0 ? 0 : steps - 1);
 
             Transform platform = InitTile(PlatformPrefab);
             platform.position = new Vector3(x, 0, z) + PlatformShift;
@@ -377,32 +377,32 @@ namespace TilesHop
 
         private void AddFakePlatform(int beat, float z)
         {
-            float x_1;
-            float x_2;
+            float realX;
+            float fakeX;
 
             if (Random.Range(0, 2) == 0)
             {
-                x_1 = GetX(0);
-                x_2 = GetX(steps - 1);
+                realX = GetX(0);
+                fakeX = GetX(steps - 1);
             }
             else
             {
-                x_1 = GetX(steps - 1);
-                x_2 = GetX(0);
+                realX = GetX(steps - 1);
+                fakeX = GetX(0);
             }
 
-            Transform platform_1 = InitTile(PlatformPrefab);
-            platform_1.position = new Vector3(x_1, 0, z) + PlatformShift;
-            platform_1.GetComponent<DataSpawnanble>().EndPosition = platform_1.position;
+            Transform platform = InitTile(PlatformPrefab);
+            platform.position = new Vector3(realX, 0, z) + PlatformShift;
+            platform.GetComponent<DataSpawnanble>().EndPosition = platform.position;
 
             // Only the real platform goes into platforms. The decoy is on the opposite edge and is
             // kept apart so it goes back to its own pool.
-            platforms.Add(beat, platform_1);
+            platforms.Add(beat, platform);
 
-            Transform platform_2 = InitTile(FakePlatformPrefab);
-            platform_2.position = new Vector3(x_2, 0, z) + PlatformShift;
+            Transform fakePlatform = InitTile(FakePlatformPrefab);
+            fakePlatform.position = new Vector3(fakeX, 0, z) + PlatformShift;
 
-            fakePlatforms.Add(beat, platform_2);
+            fakePlatforms.Add(beat, fakePlatform);
             AddIntermediateOrbs(beat);
         }
 
@@ -410,8 +410,8 @@ namespace TilesHop
         {
             bool dir = Random.Range(0, 2) == 0;
 
-            Vector3 pos_1 = GetPos(dir ? 0 : steps - 1, z);
-            Vector3 pos_2 = GetPos(dir ? steps - 1 : 0, z);
+            Vector3 startPosition = GetPos(dir ? 0 : steps - 1, z);
+            Vector3 endPosition = GetPos(dir ? steps - 1 : 0, z);
 
             var spb = Session.Instance.LastKnowSPB;
 
@@ -419,11 +419,11 @@ namespace TilesHop
 
             // EndPosition holds the destination, so orbs and neighbouring circles aim where the
             // platform ends up.
-            platform.GetComponent<DataSpawnanble>().EndPosition = pos_2;
+            platform.GetComponent<DataSpawnanble>().EndPosition = endPosition;
 
-            platform.position = pos_1;
+            platform.position = startPosition;
             // It waits three beats, then slides across for two beats.
-            platform.GetComponent<TileScript>().Move(pos_2, spb * 2, spb * 3);
+            platform.GetComponent<TileScript>().Move(endPosition, spb * 2, spb * 3);
             platforms.Add(beat, platform);
             AddIntermediateOrbs(beat);
         }
@@ -433,7 +433,7 @@ namespace TilesHop
             Transform platform = InitTile(PlatformPrefab);
 
             var direct = Random.Range(0, 2) == 0 ? -1 : 1;
-            Vector3 targetPosition = GetPos(Random.Range(0, 5), z);
+            Vector3 targetPosition = GetPos(Random.Range(0, steps), z);
             // It starts 5 units to one side and slides into its lane over two beats, after a
             // two-beat delay.
             Vector3 startPosition = targetPosition + direct * new Vector3(5, 0, 0);
@@ -452,7 +452,7 @@ namespace TilesHop
         private Transform AddSimplePlatform(int beat, float z)
         {
             Transform platform = InitTile(PlatformPrefab);
-            Vector3 position = GetPos(Random.Range(0, 5), z);
+            Vector3 position = GetPos(Random.Range(0, steps), z);
             platform.position = position;
             platform.GetComponent<DataSpawnanble>().EndPosition = position;
             platforms.Add(beat, platform);
@@ -473,8 +473,8 @@ namespace TilesHop
 
             Vector3 middlePos = (prevPlatformPos + currPlatformPos) / 2;
 
-            var platform = InitOrb(middlePos.x, middlePos.z);
-            intermediateOrbs.Add(beat, platform);
+            var orb = InitOrb(middlePos.x, middlePos.z);
+            intermediateOrbs.Add(beat, orb);
         }
 
         private void AddProgressValue(float z, int beat)
@@ -537,17 +537,17 @@ namespace TilesHop
 
         private Transform InitTube(Vector3 pos, float delay = 0f)
         {
-            Transform circle = pool.Create<Transform>(TubePrefab);
+            Transform tube = pool.Create<Transform>(TubePrefab);
 
-            circle.parent = PlatformsParent;
-            circle.position = pos + PlatformShift;
+            tube.parent = PlatformsParent;
+            tube.position = pos + PlatformShift;
 
             // The prefab's own scale is the target, so it is read before being set to zero.
-            var scale = circle.localScale;
-            circle.localScale = Vector3.zero;
-            circle.DOScale(scale, spb / 2).SetDelay(delay);
+            var scale = tube.localScale;
+            tube.localScale = Vector3.zero;
+            tube.DOScale(scale, spb / 2).SetDelay(delay);
 
-            return circle;
+            return tube;
         }
 
         private Vector3 GetPos(int pos, float z)
