@@ -42,10 +42,10 @@ namespace TilesHop
         private Transform heroJumpObject;
 
         /// <summary>
-        /// Beats left in the current multi-beat hop; while above zero, OnBit skips landing checks
+        /// Beats left in the current multi-beat hop; while above zero, OnBeat skips landing checks
         /// and only counts down.
         /// </summary>
-        private int reverseBit = 0;
+        private int hopBeatsLeft = 0;
         private bool isDeath;
         private bool isWasPlaying = false;
 
@@ -129,7 +129,7 @@ namespace TilesHop
         private void Start()
         {
             Screen.sleepTimeout = SleepTimeout.NeverSleep;
-            soundEngine.OnBeat += OnBit;
+            soundEngine.OnBeat += OnBeat;
         }
 
         private void LoadSkin()
@@ -189,7 +189,7 @@ namespace TilesHop
         #endregion
 
         // Роляется каждый бит
-        private void OnBit()
+        private void OnBeat()
         {
             var currentZ = heroTransform.position.z;
             var beatCounter = soundEngine.BeatCounter;
@@ -210,20 +210,20 @@ namespace TilesHop
             if (IsShowTact)
             {
                 var tact = (soundEngine.BeatCounter - 1) / 4 + 1;
-                Debug.Log("tact " + tact + " beat " + soundEngine.BeatCounter + " reverse " + reverseBit + " time " +
+                Debug.Log("tact " + tact + " beat " + soundEngine.BeatCounter + " reverse " + hopBeatsLeft + " time " +
                           Time.time);
             }
 
             // если следующие блоки имеют обратное направление
-            if (reverseBit > 0)
+            if (hopBeatsLeft > 0)
             {
-                reverseBit--;
+                hopBeatsLeft--;
                 // Beats skipped inside a long hop count as perfect, but only on the first loop of
                 // the track.
                 if (soundEngine.LoopCounter == 0)
                     session.PerfectBeatCount++;
                 // опускаем камеру на позицию по умолчанию
-                if (reverseBit == 0)
+                if (hopBeatsLeft == 0)
                     Camera.main.transform.DOMoveY(defaultCameraY, soundEngine.SPB * 3f)
                         .SetEase(Ease.InOutSine);
                 return;
@@ -246,7 +246,7 @@ namespace TilesHop
 
             if (map.TrackPoints.ContainsKey(beat))
             {
-                reverseBit = map.TrackPoints[beat];
+                hopBeatsLeft = map.TrackPoints[beat];
                 isChange = true;
             }
 
@@ -254,7 +254,7 @@ namespace TilesHop
 
             if (map.FlyPlace.Key == beat)
             {
-                reverseBit = map.FlyPlace.Value;
+                hopBeatsLeft = map.FlyPlace.Value;
                 isChange = true;
                 isFly = true;
                 fxController.SetFly();
@@ -265,16 +265,16 @@ namespace TilesHop
 
             // Example: a track point of 3 makes the hop span three platforms, PlatformSize * 3 in
             // Z.
-            var beatLenth = isChange ? reverseBit : 1;
+            var beatLength = isChange ? hopBeatsLeft : 1;
 
-            this.heightFactor = isFly ? settings.TubeFlyHeight : 1f;
+            heightFactor = isFly ? settings.TubeFlyHeight : 1f;
 
             jumpStart = heroTransform.position.z;
-            jumpEnd = jumpStart + settings.PlatformSize * beatLenth;
+            jumpEnd = jumpStart + settings.PlatformSize * beatLength;
 
             // Counts the current beat as spent, so a hop of length 3 suppresses landing checks for
             // the next two beats.
-            reverseBit--;
+            hopBeatsLeft--;
         }
 
         // Локальные прыжочки, не относительно всего экрана, когда летим на рекордях и на трубе
@@ -333,7 +333,7 @@ namespace TilesHop
             soundEngine.IsPerfectLine = containPerfect;
             colorController.IsPerfect = containPerfect;
 
-            var factor = session.Multiplier;
+            var previousMultiplier = session.Multiplier;
 
             if (containPerfect)
             {
@@ -381,7 +381,7 @@ namespace TilesHop
                 ProcessingSignals.Default.Send(new SignalAddScore
                 {
                     Score = score,
-                    IsChangedMultiplier = !(factor == session.Multiplier)
+                    IsChangedMultiplier = previousMultiplier != session.Multiplier
                 });
             }
 
@@ -469,9 +469,9 @@ namespace TilesHop
 
             var starsCount = 0;
 
-            if (progress >= 0.33333334f)
+            if (progress >= 1f / 3f)
                 starsCount++;
-            if (progress >= 0.6666667f)
+            if (progress >= 2f / 3f)
                 starsCount++;
             if (progress >= 1)
                 starsCount++;
@@ -560,7 +560,7 @@ namespace TilesHop
                 InitPosition();
                 // After a reset the -1 makes the next beat run a landing check against the freshly
                 // seeded tiles.
-                reverseBit = -1;
+                hopBeatsLeft = -1;
             }
             else if (signal.Code == SignalSecondChance.CODE_CANCEL) // AFTER REFUSAL
             {
