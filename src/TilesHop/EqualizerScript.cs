@@ -85,11 +85,11 @@ namespace TilesHop
 			for (int i = 0; i < ColumnCount; i++)
 			{
 				// Bin height above the lowest is scaled by the room up to CurHeight, times 5.
-				float axies = MinHeight + (samplesData[i] - lowest) * (CurHeight - MinHeight) * 5;
+				float targetHeight = MinHeight + (samplesData[i] - lowest) * (CurHeight - MinHeight) * 5;
 				Vector3 localScale = visualizerObjects[i].localScale;
 				// Moves a frame-time share of the way, e.g. a sixth at sensitivity 10 and 60 frames
 				// a second.
-				float y = Mathf.Lerp(localScale.y, axies, UpdateSentivity * Time.deltaTime);
+				float y = Mathf.Lerp(localScale.y, targetHeight, UpdateSentivity * Time.deltaTime);
 				localScale.y = Mathf.Clamp(y, MinHeight, CurHeight);
 				visualizerObjects[i].localScale = localScale;
 			}

@@ -91,13 +91,13 @@ namespace TilesHop
         private void ShakeInputLine()
         {
             InputLine.DOFade(fadeValue, 0.5f);
-            var v = InputLine.transform.position.x;
-            var d = 0.75f;
+            var startX = InputLine.transform.position.x;
+            var duration = 0.75f;
 
             DOTween.Sequence()
-                .Append(InputLine.transform.DOMoveX(v - 10, d / 2).SetEase(Ease.Linear))
-                .Append(InputLine.transform.DOMoveX(v + 10, d).SetEase(Ease.Linear))
-                .Append(InputLine.transform.DOMoveX(v, d / 2).SetEase(Ease.Linear))
+                .Append(InputLine.transform.DOMoveX(startX - 10, duration / 2).SetEase(Ease.Linear))
+                .Append(InputLine.transform.DOMoveX(startX + 10, duration).SetEase(Ease.Linear))
+                .Append(InputLine.transform.DOMoveX(startX, duration / 2).SetEase(Ease.Linear))
                 .Play();
         }
 

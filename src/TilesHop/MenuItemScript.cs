@@ -135,15 +135,15 @@ namespace TilesHop
             DisableOtherLayouts();
 
             // Any save that is not a content track, such as a user track, always shows as opened.
-            ContentTrackSave serialized = save as ContentTrackSave;
+            ContentTrackSave contentSave = save as ContentTrackSave;
 
-            if (serialized == null)
+            if (contentSave == null)
             {
                 ShowOpenedTrack(save);
                 return;
             }
 
-            if (serialized.IsOpened)
+            if (contentSave.IsOpened)
             {
                 ShowOpenedTrack(save);
             }
@@ -152,7 +152,7 @@ namespace TilesHop
                 // settings is set here only for locked tracks. IsPreviousSimpleTrackComplete and
                 // OnClickBuy rely on it and on trackData.
                 settings = InstanceBox.Get<GameSettings>();
-                trackData = settings.GetContent(false).TrackPack[serialized.Index];
+                trackData = settings.GetContent(false).TrackPack[contentSave.Index];
 
                 // A price of zero or less means the track is free and shows as opened.
                 if (trackData.Price.Value <= 0)

@@ -33,25 +33,25 @@ namespace TilesHop
 
             foreach (var point in strPointsHops)
             {
-                var str = point.Split(new char[] { '-' });
-                if (str.Length == 1)
+                var parts = point.Split(new char[] { '-' });
+                if (parts.Length == 1)
                 {
                     // int.Parse throws on non-numeric text, so a malformed map stops construction.
-                    int pos = int.Parse(str[0]);
+                    int pos = int.Parse(parts[0]);
                     TrackPoints.Add(pos, 2);
                 }
                 else
                 {
-                    int length = int.Parse(str[1]);
-                    if (str[0].StartsWith(">"))
+                    int length = int.Parse(parts[1]);
+                    if (parts[0].StartsWith(">"))
                     {
-                        int pos = int.Parse(str[0].Replace(">", string.Empty));
+                        int pos = int.Parse(parts[0].Replace(">", string.Empty));
                         // A later '>' entry replaces an earlier one; only one fly section is kept.
                         FlyPlace = new KeyValuePair<int, int>(pos, length);
                     }
                     else
                     {
-                        int pos = int.Parse(str[0]);
+                        int pos = int.Parse(parts[0]);
                         TrackPoints.Add(pos, length);
                     }
                 }

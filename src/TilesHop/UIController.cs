@@ -47,10 +47,9 @@ public class UIController : ReceiverMonoBehavior, IReceive<SignalGame>, IReceive
         ShareSheet shareSheet = new ShareSheet();
         long scoreToShare = Session.Instance.LastKnownScore;
         string trackNameToShare = Session.Instance.LastKnownTrackName;
-        string textToShare = string.Empty;
         // The localized string takes the score and track name as its two format arguments, in that
         // order.
-        textToShare = LocalizationManager.Localize("key_sharing_text_android", scoreToShare, trackNameToShare) + "\nhttps://play.google.com/store/apps/details?id=com.example.rhythmhop";
+        string textToShare = LocalizationManager.Localize("key_sharing_text_android", scoreToShare, trackNameToShare) + "\nhttps://play.google.com/store/apps/details?id=com.example.rhythmhop";
         shareSheet.Text = textToShare;
 
         NPBinding.UI.SetPopoverPointAtLastTouchPosition();

@@ -229,12 +229,12 @@ namespace Your.Namespace.Here19May15034559971.Lists
 					// probes access, so a denied folder throws before the path changes.
 					if (model.Path.Equals("/storage/emulated"))
 					{
-						string[] strs = System.IO.Directory.GetDirectories(model.Path + "/0");
+						System.IO.Directory.GetDirectories(model.Path + "/0");
 						CurrentPath = model.Path + "/0";						
 					}
 					else
 					{
-						string[] strs = System.IO.Directory.GetDirectories(model.Path);
+						System.IO.Directory.GetDirectories(model.Path);
 						CurrentPath = model.Path;
 					}
 				}
