@@ -112,17 +112,17 @@ namespace TilesHop
             heroJumpObject.localPosition = heroStartPosition;
             // Seeds five tiles on the upcoming beats so there is ground before the first spawned
             // tile arrives; the last is created with the flag false, unlike the first four.
-            var b = soundEngine.BeatCounter + 1;
-            spawner.AddTile(0, b, b + 0, true);
-            spawner.AddTile(0, b, b + 1, true);
-            spawner.AddTile(0, b, b + 2, true);
-            spawner.AddTile(0, b, b + 3, true);
-            spawner.AddTile(0, b, b + 4, false);
+            var nextBeat = soundEngine.BeatCounter + 1;
+            spawner.AddTile(0, nextBeat, nextBeat + 0, true);
+            spawner.AddTile(0, nextBeat, nextBeat + 1, true);
+            spawner.AddTile(0, nextBeat, nextBeat + 2, true);
+            spawner.AddTile(0, nextBeat, nextBeat + 3, true);
+            spawner.AddTile(0, nextBeat, nextBeat + 4, false);
 
-            spawner.AddCircle(0, b, b + 1);
-            spawner.AddCircle(0, b, b + 2);
-            spawner.AddCircle(0, b, b + 3);
-            spawner.AddCircle(0, b, b + 4);
+            spawner.AddCircle(0, nextBeat, nextBeat + 1);
+            spawner.AddCircle(0, nextBeat, nextBeat + 2);
+            spawner.AddCircle(0, nextBeat, nextBeat + 3);
+            spawner.AddCircle(0, nextBeat, nextBeat + 4);
 
         }
 
